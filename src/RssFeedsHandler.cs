@@ -1,0 +1,178 @@
+using System;
+using System.Runtime ;
+using System.Threading;
+using System.Runtime.Serialization.Formatters.Binary ;
+using System.IO;
+
+namespace doppler
+{
+	[Serializable()]	
+	public class RssFeedsHandler 
+	{
+		public RssFeeds rssFeeds;
+		
+		public RssFeedsHandler()
+		{
+			RssFeeds rssFeeds = new RssFeeds();
+		}
+		
+		public RssFeed getFeed(string strURL)
+		{
+			RssFeed rtnRssFeed = new RssFeed();
+			for(int i=0; i<rssFeeds.Count; i++)
+			{
+				if(rssFeeds[i].Url==strURL)
+				{
+					rtnRssFeed = rssFeeds[i];
+				}
+			}
+			return rtnRssFeed;
+		}
+
+		public bool feedExist(string strURL)
+		{
+			bool blnRtn=false;
+			for(int i=0; i<rssFeeds.Count; i++)
+			{
+				if(rssFeeds[i].Url==strURL)
+				{
+					blnRtn=true;					
+					break;
+				}
+			}
+			return blnRtn;
+		}
+
+		public void AddItem(RssFeed rssFeed)
+		{
+			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+			rssmut.WaitOne();
+			rssFeeds.Add(rssFeed);
+			save();
+			rssmut.ReleaseMutex();
+		}
+
+		public void UpdateRssItem(RssFeed rssFeed, RssItem rssItem)
+		{
+			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+			rssmut.WaitOne();
+			for(int i=0; i<rssFeeds.Count; i++)
+			{
+				if(rssFeeds[i].Url==rssFeed.Url)
+				{	
+					for(int j=0; j<rssFeeds[i].Items.Count; j++)
+					{
+						if(rssFeeds[i].Items[j].Link==rssItem.Link)
+						{
+							rssFeeds[i].Items[j] = rssItem;
+							save();
+							break;						
+						}
+					}
+				}
+			}
+			rssmut.ReleaseMutex();
+		}
+		
+		public void DeleteRssItem(RssFeed rssFeed, RssItem rssItem)
+		{
+			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+			rssmut.WaitOne();
+			for(int i=0; i<rssFeeds.Count; i++)
+			{
+				if(rssFeeds[i].Url==rssFeed.Url)
+				{	
+					for(int j=0; j<rssFeeds[i].Items.Count; j++)
+					{
+						if(rssFeeds[i].Items[j].Link==rssItem.Link)
+						{
+							rssFeeds[i].Items.RemoveAt(j);
+							save();
+							break;
+						}
+					}
+				}
+			}
+			rssmut.ReleaseMutex();
+		}
+
+		public void UpdateItem(string strUrl, RssFeed rssFeed)
+		{
+				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+				rssmut.WaitOne();
+				for(int i=0; i<rssFeeds.Count; i++)
+				{
+					if(rssFeeds[i].Url==strUrl)
+					{
+						rssFeeds[i]= rssFeed;
+						save();
+						break;
+					}
+				}
+				rssmut.ReleaseMutex();
+		}
+		
+		public void DeleteItem(string strUrl)
+		{
+				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+				rssmut.WaitOne();
+				for(int i=0; i<rssFeeds.Count; i++)
+				{
+					if(rssFeeds[i].Url==strUrl)
+					{
+						rssFeeds.RemoveAt(i);
+						save();
+						break;
+					}
+				}
+				rssmut.ReleaseMutex();
+		}
+
+		public void DeleteItem(int intIndex)
+		{
+				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+				rssmut.WaitOne();
+				rssFeeds.RemoveAt(intIndex);
+				save();
+				rssmut.ReleaseMutex();
+		}
+
+		public void save()
+		{
+			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+			rssmut.WaitOne();			
+			Settings st = new Settings();            
+			string strAppName = st.DownloadLocation+"\\doppler.dat";
+			FileStream fs = new FileStream(strAppName, FileMode.Create); 
+			BinaryFormatter bin = new BinaryFormatter();
+			bin.Serialize(fs, this);
+			fs.Close();
+			rssmut.ReleaseMutex();
+		}
+
+		public static RssFeedsHandler load()
+		{           
+            Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
+			rssmut.WaitOne();
+			Settings st = new Settings();            
+			string strAppName = st.DownloadLocation+"\\doppler.dat";
+			RssFeedsHandler rssFeedsHandler;
+			if (File.Exists(strAppName))
+			{
+				FileStream fs = new FileStream(strAppName, FileMode.Open);   
+				BinaryFormatter bin = new BinaryFormatter();
+				rssFeedsHandler = (RssFeedsHandler)bin.Deserialize( fs );
+              
+				fs.Close();
+                
+			}
+			else
+			{
+				rssFeedsHandler = new RssFeedsHandler();
+				rssFeedsHandler.rssFeeds = new RssFeeds();
+			}
+			rssmut.ReleaseMutex();
+			return rssFeedsHandler;
+		}
+	}
+}
