@@ -1,0 +1,4 @@
+namespace doppler
+{
+	public delegate void OpmlReaderErrorEventHandler(object sender, OpmlReaderErrorEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace doppler
+{
+	public delegate void RssReaderErrorEventHandler(object sender, RssReaderErrorEventArgs e);
+}
