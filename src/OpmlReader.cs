@@ -62,8 +62,7 @@ namespace doppler
 			opmlFeed.Outlines = new OpmlOutlines();
 			
 			XmlDocument doc = new XmlDocument();
-			
-			Url = "file://c:/temp/export.opml";
+
 			XmlTextReader xr = new XmlTextReader(Url);
 			xr.XmlResolver = null;
 			
@@ -235,6 +234,7 @@ namespace doppler
 					{
 						case "outline":
 								// Parse attributes
+							found = false;
 							XmlAttributeCollection atts = bodyXmlNode.ChildNodes[i].Attributes;
 							for(int j = 0; j < atts.Count; j++)
 							{
@@ -248,18 +248,16 @@ namespace doppler
 											found = true;
 										}
 										break;
-									default:
-										// Keep looking
-										parseOutlineItems(opmlFeed, bodyXmlNode.ChildNodes[i]);
-										break;
 								}
-								// Comeout of loop if folder found
+								// Comeout of loop if feed found
 								if(found)
 								{
-									found = false;
 									break;
 								}
 							}
+							// Keep looking
+							if(!found)
+								parseOutlineItems(opmlFeed, bodyXmlNode.ChildNodes[i]);
 							break;
 					}
 				}
