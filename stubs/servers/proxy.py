@@ -22,6 +22,12 @@ context.load_cert_chain(cert, key)
 class Handler(http.server.BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 
+    def handle(self):
+        try:
+            super().handle()
+        except ConnectionError:
+            pass  # a client that drops a kept-alive connection
+
     def do_CONNECT(self):
         self.send_response(200)
         self.end_headers()
