@@ -12,7 +12,6 @@ namespace doppler
 		public FeedItem this[ int item ]
 		{
 			get{return (FeedItem)List[item];}
-			set{List[item] = value;}
 		}
 
 		public void Add(FeedItem feedItem)
