@@ -62,7 +62,7 @@ namespace doppler
 			opmlFeed.Outlines = new OpmlOutlines();
 			
 			XmlDocument doc = new XmlDocument();
-
+			
 			XmlTextReader xr = new XmlTextReader(Url);
 			xr.XmlResolver = null;
 			
