@@ -20,9 +20,10 @@ namespace doppler
 		public FeedHandler()
 		{
 			feedList = new FeedList();
-			if(File.Exists(fileName()))
+			string filename = fileName();
+			if(File.Exists(filename))
 			{
-				FileStream fs = new FileStream(fileName(), FileMode.Open);
+				FileStream fs = new FileStream(filename, FileMode.Open);
 				feedList = (FeedList)new XmlSerializer(typeof(FeedList)).Deserialize(fs);
 				fs.Close();
 			}
