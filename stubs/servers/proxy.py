@@ -6,14 +6,16 @@
 # that is made at start. https://rpc.bloglines.com/listsubs checks the Basic credentials against
 # FOLDER/rpc.bloglines.com/users (user:password lines) and gives FOLDER/rpc.bloglines.com/USER.opml.
 # Usage: python3 proxy.py FOLDER [PORT]; it prints the port and the certificate's file.
-import base64, http.server, mimetypes, os, posixpath, ssl, subprocess, sys, tempfile, urllib.parse
+import base64, http.server, mimetypes, os, posixpath, ssl, subprocess, sys, tempfile, time, urllib.parse
 
 folder = os.path.abspath(sys.argv[1])
 certdir = tempfile.mkdtemp()
 cert, key = os.path.join(certdir, "cert.pem"), os.path.join(certdir, "key.pem")
 names = ",".join("DNS:" + host for host in sorted(os.listdir(folder)))
+# A subject of its own at each start, so that cert-sync adds this certificate beside an earlier one
+subject = "/CN=stand-in %d" % time.time()
 subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "30", "-subj",
-                "/CN=stand-in", "-addext", "subjectAltName=" + names, "-keyout", key, "-out", cert],
+                subject, "-addext", "subjectAltName=" + names, "-keyout", key, "-out", cert],
                check=True, capture_output=True)
 context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
 context.load_cert_chain(cert, key)
