@@ -35,8 +35,14 @@ namespace doppler
 		public void ReRead()
 		{
 			mut.WaitOne();
-			historyList = ReadHistoryList();
-			mut.ReleaseMutex();
+			try
+			{
+				historyList = ReadHistoryList();
+			}
+			finally
+			{
+				mut.ReleaseMutex();
+			}
 		}
 
 		/// <summary>
@@ -48,9 +54,15 @@ namespace doppler
 		public void ClearAll()
 		{
 			mut.WaitOne();
-			historyList = new HistoryList();
-			this.WriteHistoryList();		
-			mut.ReleaseMutex();
+			try
+			{
+				historyList = new HistoryList();
+				this.WriteHistoryList();		
+			}
+			finally
+			{
+				mut.ReleaseMutex();
+			}
 		}
 
 		/// <summary>
@@ -65,12 +77,19 @@ namespace doppler
 			string filename = settings.DownloadLocation + "\\history.xml";
 			
 			XmlSerializer serializer;
-			TextWriter writer;
-			serializer = new XmlSerializer(this.historyList.GetType());
-			writer = new StreamWriter(filename);
-			serializer.Serialize(writer, historyList);
-			writer.Close();
-			mut.ReleaseMutex();
+			TextWriter writer = null;
+			try
+			{
+				serializer = new XmlSerializer(this.historyList.GetType());
+				writer = new StreamWriter(filename);
+				serializer.Serialize(writer, historyList);
+			}
+			finally
+			{
+				if(writer != null)
+					writer.Close();
+				mut.ReleaseMutex();
+			}
 		}
 
 		public bool itemGUIDExists(string strGuid)
@@ -110,9 +129,15 @@ namespace doppler
 		public void AddItem(HistoryItem histItem)
 		{
 			mut.WaitOne();
-			historyList.Add(histItem);
-			this.WriteHistoryList();
-			mut.ReleaseMutex();
+			try
+			{
+				historyList.Add(histItem);
+				this.WriteHistoryList();
+			}
+			finally
+			{
+				mut.ReleaseMutex();
+			}
 		}
 
 		/// <summary>
@@ -124,17 +149,23 @@ namespace doppler
 		{
 			bool flag = false;
 			mut.WaitOne();
-			for(int i=0; i < historyList.Count; i++)
+			try
 			{
-				if(historyList[i].FileName == historyItem.FileName)
+				for(int i=0; i < historyList.Count; i++)
 				{
-					historyList.RemoveAt(i);
-					WriteHistoryList();
-					flag = true;
-					break;
+					if(historyList[i].FileName == historyItem.FileName)
+					{
+						historyList.RemoveAt(i);
+						WriteHistoryList();
+						flag = true;
+						break;
+					}
 				}
 			}
-			mut.ReleaseMutex();
+			finally
+			{
+				mut.ReleaseMutex();
+			}
 			return flag;
 		}
 
@@ -142,17 +173,23 @@ namespace doppler
 		{
 			bool flag = false;
 			mut.WaitOne();
-			for(int i=0; i < historyList.Count; i++)
+			try
 			{
-				if(historyList[i].guid == strGUID)
+				for(int i=0; i < historyList.Count; i++)
 				{
-					historyList.RemoveAt(i);
-					WriteHistoryList();
-					flag = true;
-					break;
+					if(historyList[i].guid == strGUID)
+					{
+						historyList.RemoveAt(i);
+						WriteHistoryList();
+						flag = true;
+						break;
+					}
 				}
 			}
-			mut.ReleaseMutex();
+			finally
+			{
+				mut.ReleaseMutex();
+			}
 			return flag;
 		}
 		
@@ -190,13 +227,24 @@ namespace doppler
 			if(File.Exists(filename) == true)
 			{
 				XmlSerializer serializer;
-				FileStream fs = new FileStream(filename, FileMode.Open);
-				serializer = new XmlSerializer(historyList.GetType());
-				historyList = (HistoryList)serializer.Deserialize(fs);
-				fs.Close();
+				FileStream fs = null;
+				try
+				{
+					fs = new FileStream(filename, FileMode.Open);
+					serializer = new XmlSerializer(historyList.GetType());
+					historyList = (HistoryList)serializer.Deserialize(fs);
+				}
+				finally
+				{
+					if(fs != null)
+						fs.Close();
+					mut.ReleaseMutex();
+				}
 			}	
-			
-			mut.ReleaseMutex();
+			else
+			{
+				mut.ReleaseMutex();
+			}
 			return historyList;
 		}
 	}

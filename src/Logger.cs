@@ -60,6 +60,7 @@ namespace doppler
                         myMutex.ReleaseMutex();
                     }
                 }
+                myMutex.Close();
 
             }
 
@@ -70,10 +71,14 @@ namespace doppler
             Mutex myMutex = new Mutex(false, "dopplerlog");
 
             myMutex.WaitOne();
-            if (File.Exists(strPath)) {
-                File.Delete(strPath);
+            try {
+                if (File.Exists(strPath)) {
+                    File.Delete(strPath);
+                }
+            } finally {
+                myMutex.ReleaseMutex();
+                myMutex.Close();
             }
-            myMutex.ReleaseMutex();
         }
     }
 }

@@ -66,7 +66,14 @@ namespace doppler
 			XmlTextReader xr = new XmlTextReader(Url);
 			xr.XmlResolver = null;
 			
-			doc.Load(xr);
+			try
+			{
+				doc.Load(xr);
+			}
+			finally
+			{
+				xr.Close();
+			}
 			
 			XmlNode root = doc.DocumentElement;
 			XmlNodeList xmlCategoryFeedNodes = null;
@@ -80,7 +87,8 @@ namespace doppler
 				opmlOutline.Title= curr.Attributes["title"].InnerText;
 				// assign url of feed
 				
-				opmlOutline.xmlUrl = curr.Attributes["xmlUrl"].InnerText;
+				if(curr.Attributes["xmlUrl"] != null)
+					opmlOutline.xmlUrl = curr.Attributes["xmlUrl"].InnerText;
 				opmlFeed.Outlines.Add(opmlOutline);
 
 			}
@@ -97,7 +105,14 @@ namespace doppler
 			XmlTextReader xr = new XmlTextReader(Url);
 			xr.XmlResolver = null;
 			
-			doc.Load(xr);
+			try
+			{
+				doc.Load(xr);
+			}
+			finally
+			{
+				xr.Close();
+			}
 			
 			XmlNode root = doc.DocumentElement;
 			XmlNodeList xmlCategoryFeedNodes = null;
@@ -111,7 +126,8 @@ namespace doppler
 				opmlOutline.Title= curr.Attributes["title"].InnerText;
 				// assign url of feed
 				
-				opmlOutline.xmlUrl = curr.Attributes["xmlUrl"].InnerText;
+				if(curr.Attributes["xmlUrl"] != null)
+					opmlOutline.xmlUrl = curr.Attributes["xmlUrl"].InnerText;
 				opmlFeed.Outlines.Add(opmlOutline);
 
 			}
@@ -216,7 +232,10 @@ namespace doppler
 				}
 				return opmlFeed;
 			}
-			xr.Close();
+			finally
+			{
+				xr.Close();
+			}
 			return opmlFeed;
 		}
 		#endregion

@@ -66,8 +66,8 @@ namespace doppler
 								case "jpg":
 								case "bmp":
 								case "gif":
-									DownloadFile(encItem.EnclosureURL, strFullPath, Convert.ToInt64(maxLength*1024*1024));
-									System.Diagnostics.Process.Start(strFullPath);
+									if(DownloadFile(encItem.EnclosureURL, strFullPath, Convert.ToInt64(maxLength*1024*1024)) > 0)
+										System.Diagnostics.Process.Start(strFullPath);
 									break;
 								default:
 									MessageBox.Show("Unsupported or unsafe enclosure type encountered.", "Not previewing", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -83,7 +83,7 @@ namespace doppler
 		public static int DownloadFile(string remoteFilename, string localFilename, long maxBytes)
 		{
 			// Function will return the number of bytes processed
-			// to the caller. Initialize to 0 here.
+			// to the caller, or 0 when the download failed. Initialize to 0 here.
 			int bytesProcessed = 0;
 
 			Settings st = new Settings();
@@ -116,11 +116,11 @@ namespace doppler
 						// Create the local file
 						try
 						{
-							localStream = File.OpenWrite(localFilename);
+							localStream = new FileStream(localFilename, FileMode.Create, FileAccess.Write);
 						}
 						catch
 						{
-							localStream.Close();
+							if (localStream != null) { localStream.Close(); }
 							localStream = File.Create(localFilename);					
 						}
 
@@ -129,7 +129,7 @@ namespace doppler
 
 						// Simple do/while loop to read from stream until
 						// no bytes are returned
-						if (response.ContentLength < maxBytes)
+						if (response.ContentLength >= 0 && response.ContentLength < maxBytes)
 						{
 							dlg.progressBar1.Maximum = int.Parse(response.ContentLength.ToString());
 						}
@@ -167,6 +167,7 @@ namespace doppler
 			{
 				Logger log = new Logger();
 				log.logMsg(e.Message +", while downloading "+remoteFilename, true, "Preview");
+				bytesProcessed = 0;
 			}
 			finally
 			{
@@ -176,6 +177,7 @@ namespace doppler
 				if (response != null) { response.Close(); }
 				if (remoteStream != null) { remoteStream.Close(); }
 				if (localStream != null) { localStream.Close(); }
+				dlg.Dispose();
 			}
 
 			// Return total bytes processed to caller.

@@ -13,7 +13,7 @@ namespace doppler
 		
 		public RssFeedsHandler()
 		{
-			RssFeeds rssFeeds = new RssFeeds();
+			rssFeeds = new RssFeeds();
 		}
 		
 		public RssFeed getFeed(string strURL)
@@ -47,132 +47,192 @@ namespace doppler
 		{
 			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 			rssmut.WaitOne();
-			rssFeeds.Add(rssFeed);
-			save();
-			rssmut.ReleaseMutex();
+			try
+			{
+				rssFeeds.Add(rssFeed);
+				save();
+			}
+			finally
+			{
+				rssmut.ReleaseMutex();
+				rssmut.Close();
+			}
 		}
 
 		public void UpdateRssItem(RssFeed rssFeed, RssItem rssItem)
 		{
 			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 			rssmut.WaitOne();
-			for(int i=0; i<rssFeeds.Count; i++)
+			try
 			{
-				if(rssFeeds[i].Url==rssFeed.Url)
-				{	
-					for(int j=0; j<rssFeeds[i].Items.Count; j++)
-					{
-						if(rssFeeds[i].Items[j].Link==rssItem.Link)
+				for(int i=0; i<rssFeeds.Count; i++)
+				{
+					if(rssFeeds[i].Url==rssFeed.Url)
+					{	
+						for(int j=0; j<rssFeeds[i].Items.Count; j++)
 						{
-							rssFeeds[i].Items[j] = rssItem;
-							save();
-							break;						
+							if(rssFeeds[i].Items[j].Link==rssItem.Link)
+							{
+								rssFeeds[i].Items[j] = rssItem;
+								save();
+								break;						
+							}
 						}
 					}
 				}
 			}
-			rssmut.ReleaseMutex();
+			finally
+			{
+				rssmut.ReleaseMutex();
+				rssmut.Close();
+			}
 		}
 		
 		public void DeleteRssItem(RssFeed rssFeed, RssItem rssItem)
 		{
 			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 			rssmut.WaitOne();
-			for(int i=0; i<rssFeeds.Count; i++)
+			try
 			{
-				if(rssFeeds[i].Url==rssFeed.Url)
-				{	
-					for(int j=0; j<rssFeeds[i].Items.Count; j++)
-					{
-						if(rssFeeds[i].Items[j].Link==rssItem.Link)
+				for(int i=0; i<rssFeeds.Count; i++)
+				{
+					if(rssFeeds[i].Url==rssFeed.Url)
+					{	
+						for(int j=0; j<rssFeeds[i].Items.Count; j++)
 						{
-							rssFeeds[i].Items.RemoveAt(j);
-							save();
-							break;
+							if(rssFeeds[i].Items[j].Link==rssItem.Link)
+							{
+								rssFeeds[i].Items.RemoveAt(j);
+								save();
+								break;
+							}
 						}
 					}
 				}
 			}
-			rssmut.ReleaseMutex();
+			finally
+			{
+				rssmut.ReleaseMutex();
+				rssmut.Close();
+			}
 		}
 
 		public void UpdateItem(string strUrl, RssFeed rssFeed)
 		{
 				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 				rssmut.WaitOne();
-				for(int i=0; i<rssFeeds.Count; i++)
+				try
 				{
-					if(rssFeeds[i].Url==strUrl)
+					for(int i=0; i<rssFeeds.Count; i++)
 					{
-						rssFeeds[i]= rssFeed;
-						save();
-						break;
+						if(rssFeeds[i].Url==strUrl)
+						{
+							rssFeeds[i]= rssFeed;
+							save();
+							break;
+						}
 					}
 				}
-				rssmut.ReleaseMutex();
+				finally
+				{
+					rssmut.ReleaseMutex();
+					rssmut.Close();
+				}
 		}
 		
 		public void DeleteItem(string strUrl)
 		{
 				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 				rssmut.WaitOne();
-				for(int i=0; i<rssFeeds.Count; i++)
+				try
 				{
-					if(rssFeeds[i].Url==strUrl)
+					for(int i=0; i<rssFeeds.Count; i++)
 					{
-						rssFeeds.RemoveAt(i);
-						save();
-						break;
+						if(rssFeeds[i].Url==strUrl)
+						{
+							rssFeeds.RemoveAt(i);
+							save();
+							break;
+						}
 					}
 				}
-				rssmut.ReleaseMutex();
+				finally
+				{
+					rssmut.ReleaseMutex();
+					rssmut.Close();
+				}
 		}
 
 		public void DeleteItem(int intIndex)
 		{
 				Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 				rssmut.WaitOne();
-				rssFeeds.RemoveAt(intIndex);
-				save();
-				rssmut.ReleaseMutex();
+				try
+				{
+					rssFeeds.RemoveAt(intIndex);
+					save();
+				}
+				finally
+				{
+					rssmut.ReleaseMutex();
+					rssmut.Close();
+				}
 		}
 
 		public void save()
 		{
 			Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
-			rssmut.WaitOne();			
-			Settings st = new Settings();            
-			string strAppName = st.DownloadLocation+"\\doppler.dat";
-			FileStream fs = new FileStream(strAppName, FileMode.Create); 
-			BinaryFormatter bin = new BinaryFormatter();
-			bin.Serialize(fs, this);
-			fs.Close();
-			rssmut.ReleaseMutex();
+			rssmut.WaitOne();
+			FileStream fs = null;
+			try
+			{
+				Settings st = new Settings();            
+				string strAppName = st.DownloadLocation+"\\doppler.dat";
+				fs = new FileStream(strAppName, FileMode.Create); 
+				BinaryFormatter bin = new BinaryFormatter();
+				bin.Serialize(fs, this);
+			}
+			finally
+			{
+				if(fs != null)
+					fs.Close();
+				rssmut.ReleaseMutex();
+				rssmut.Close();
+			}
 		}
 
 		public static RssFeedsHandler load()
 		{           
             Mutex rssmut = new Mutex(false, "DopplerRSSFeedsHandler");
 			rssmut.WaitOne();
-			Settings st = new Settings();            
-			string strAppName = st.DownloadLocation+"\\doppler.dat";
-			RssFeedsHandler rssFeedsHandler;
-			if (File.Exists(strAppName))
+			FileStream fs = null;
+			try
 			{
-				FileStream fs = new FileStream(strAppName, FileMode.Open);   
-				BinaryFormatter bin = new BinaryFormatter();
-				rssFeedsHandler = (RssFeedsHandler)bin.Deserialize( fs );
+				Settings st = new Settings();            
+				string strAppName = st.DownloadLocation+"\\doppler.dat";
+				RssFeedsHandler rssFeedsHandler;
+				if (File.Exists(strAppName))
+				{
+					fs = new FileStream(strAppName, FileMode.Open);   
+					BinaryFormatter bin = new BinaryFormatter();
+					rssFeedsHandler = (RssFeedsHandler)bin.Deserialize( fs );
               
-				fs.Close();
                 
+				}
+				else
+				{
+					rssFeedsHandler = new RssFeedsHandler();
+					rssFeedsHandler.rssFeeds = new RssFeeds();
+				}
+				return rssFeedsHandler;
 			}
-			else
+			finally
 			{
-				rssFeedsHandler = new RssFeedsHandler();
-				rssFeedsHandler.rssFeeds = new RssFeeds();
+				if(fs != null)
+					fs.Close();
+				rssmut.ReleaseMutex();
+				rssmut.Close();
 			}
-			rssmut.ReleaseMutex();
-			return rssFeedsHandler;
 		}
 	}
 }

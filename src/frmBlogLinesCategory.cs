@@ -84,6 +84,7 @@ namespace doppler
 			// treeOPML
 			// 
 			this.treeOPML.ImageIndex = -1;
+			this.treeOPML.ImageList = this.imageList1;
 			this.treeOPML.Location = new System.Drawing.Point(5, 5);
 			this.treeOPML.Name = "treeOPML";
 			this.treeOPML.SelectedImageIndex = -1;

@@ -372,60 +372,74 @@ namespace doppler
 					{
 						// Loadnodes
 						WebClient client = new WebClient();
-						Stream stream = client.OpenRead(strUrl);
-						// Read XML
-						XmlDocument xmlDoc = new XmlDocument();
-						xmlDoc.XmlResolver = null;
-						xmlDoc.Load(stream);
-						XmlNode bodyNode = xmlDoc.DocumentElement.SelectSingleNode("body");
-						XmlNodeList bodyNodes = bodyNode.SelectNodes("outline[not(@type='link')]");
-						if(bodyNodes!=null)
+						Stream stream = null;
+						try
 						{
-							foreach(XmlNode outlineNode in bodyNodes)
+							stream = client.OpenRead(strUrl);
+							// Read XML
+							XmlDocument xmlDoc = new XmlDocument();
+							xmlDoc.XmlResolver = null;
+							xmlDoc.Load(stream);
+							XmlNode bodyNode = xmlDoc.DocumentElement.SelectSingleNode("body");
+							XmlNodeList bodyNodes = bodyNode.SelectNodes("outline[not(@type='link')]");
+							if(bodyNodes!=null)
 							{
-								string strName = "" ;
-								if(outlineNode.Attributes["title"]!=null)
-									strName = outlineNode.Attributes["title"].InnerText ;
-								else
-									strName = outlineNode.Attributes["text"].InnerText ;
-						
-								// Categories from the nested file are attached under the selected
-								// node.
-								TreeNode tn = e.Node.Nodes.Add(strName);
-								tn.ImageIndex =0;
-								tn.SelectedImageIndex =2;
-								// Find categories of current outline
-								XmlNodeList nodeList = outlineNode.SelectNodes("outline[(@type='link')]");
-								foreach(XmlNode node in nodeList)
+								foreach(XmlNode outlineNode in bodyNodes)
 								{
-									string strNodename = "" ;
-									if(node.Attributes["title"]!=null)
-										strNodename = node.Attributes["title"].InnerText ;
+									string strName = "" ;
+									if(outlineNode.Attributes["title"]!=null)
+										strName = outlineNode.Attributes["title"].InnerText ;
 									else
-										strNodename = node.Attributes["text"].InnerText ;
-									TreeNode tn1 = new TreeNode(strNodename);
-									string strNodeUrl = "" ;
-									if(node.Attributes["xmlUrl"]!=null)
-										strNodeUrl = node.Attributes["xmlUrl"].InnerText ;
-									else
-										strNodeUrl = node.Attributes["url"].InnerText ;
-									tn1.Tag = strNodeUrl ;
-									if(strNodeUrl.Substring(strNodeUrl.LastIndexOf(".")+1).ToLower()=="opml")
+										strName = outlineNode.Attributes["text"].InnerText ;
+						
+									// Categories from the nested file are attached under the selected
+									// node.
+									TreeNode tn = e.Node.Nodes.Add(strName);
+									tn.ImageIndex =0;
+									tn.SelectedImageIndex =2;
+									// Find categories of current outline
+									XmlNodeList nodeList = outlineNode.SelectNodes("outline[(@type='link')]");
+									foreach(XmlNode node in nodeList)
 									{
-										// Image text
-										tn1.ImageIndex =0;
-										tn1.SelectedImageIndex =2;
-									}
-									else
-									{
-										// Image Definition
-										tn1.ImageIndex =1;
-										tn1.SelectedImageIndex =1;
-									}
-									tn.Nodes.Add(tn1);
-								}//Eof:XmlNode in xmlNodelist
-								getCategories(outlineNode,tn);
+										string strNodename = "" ;
+										if(node.Attributes["title"]!=null)
+											strNodename = node.Attributes["title"].InnerText ;
+										else
+											strNodename = node.Attributes["text"].InnerText ;
+										TreeNode tn1 = new TreeNode(strNodename);
+										string strNodeUrl = "" ;
+										if(node.Attributes["xmlUrl"]!=null)
+											strNodeUrl = node.Attributes["xmlUrl"].InnerText ;
+										else
+											strNodeUrl = node.Attributes["url"].InnerText ;
+										tn1.Tag = strNodeUrl ;
+										if(strNodeUrl.Substring(strNodeUrl.LastIndexOf(".")+1).ToLower()=="opml")
+										{
+											// Image text
+											tn1.ImageIndex =0;
+											tn1.SelectedImageIndex =2;
+										}
+										else
+										{
+											// Image Definition
+											tn1.ImageIndex =1;
+											tn1.SelectedImageIndex =1;
+										}
+										tn.Nodes.Add(tn1);
+									}//Eof:XmlNode in xmlNodelist
+									getCategories(outlineNode,tn);
+								}
 							}
+						}
+						catch(Exception ex)
+						{
+							MessageBox.Show(ex.Message);
+						}
+						finally
+						{
+							if(stream!=null)
+								stream.Close();
+							client.Dispose();
 						}
 					}
 

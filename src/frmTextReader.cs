@@ -219,7 +219,7 @@ namespace doppler
 			sb.Append("<tr bgcolor=\"#666666\" height=\"1\"><td colspan=\"2\"></td></tr>");
 			sb.Append("</table>");
 			sb.Append("<table width=\"100%\" cellpadding=\"2\" cellspacing=\"2\" border=\"0\"><tr><td>");
-			sb.Append(rssItem.Description);
+			sb.Append(System.Net.WebUtility.HtmlEncode(rssItem.Description));
 			sb.Append("</td></tr></table>");
 			sb.Append("</body>");
 			sb.Append("</html>");
@@ -257,7 +257,9 @@ namespace doppler
 
 		private void viewer_NewWindow3(object sender, AxSHDocVw.DWebBrowserEvents2_NewWindow3Event e)
 		{
-			System.Diagnostics.Process.Start(e.bstrUrl);
+			Uri uri;
+			if(Uri.TryCreate(e.bstrUrl, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+				System.Diagnostics.Process.Start(uri.AbsoluteUri);
 			e.cancel = true;
 		}
 	}

@@ -44,7 +44,7 @@ namespace doppler
 		}
 
 		// Runs the program as its command line would and gives what it printed. Each form that
-		// it shows is handed to act once, newest first, from a timer inside the form's own loop;
+		// it shows is handed to act once, newest first, by a timer inside the form's own loop;
 		// a failure there closes the forms and is thrown when the program returns.
 		public static string Run(Action<Form> act, params string[] args)
 		{
@@ -58,13 +58,17 @@ namespace doppler
 				if(form == null)
 					return;
 				seen.Add(form);
-				try { act(form); }
-				catch(Exception ex)
+				// Run outside the tick, so that the timer goes on in a dialog that act opens
+				form.BeginInvoke((Action)delegate
 				{
-					failure = failure ?? ex;
-					foreach(Form open in Application.OpenForms.Cast<Form>().ToList())
-						open.Close();
-				}
+					try { act(form); }
+					catch(Exception ex)
+					{
+						failure = failure ?? ex;
+						foreach(Form open in Application.OpenForms.Cast<Form>().ToList())
+							open.Close();
+					}
+				});
 			};
 			TextWriter console = Console.Out;
 			StringWriter output = new StringWriter();

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using AxSHDocVw;
 using GlacialComponents.Controls;
@@ -22,17 +24,18 @@ namespace doppler
 		{
 			Serve("directory.example/ipodderDirectory.opml", "<opml><body><outline text='Technology'><outline text='Tech Talk' type='link' url='http://feeds.example/tech.xml'/>"
 				+ "<outline text='Gadgets'><outline text='Gadget Hour' type='link' url='http://feeds.example/gadgets.xml'/></outline></outline>"
-				+ "<outline text='Music'><outline text='More' type='link' url='http://directory.example/music.opml'/></outline></body></opml>");
+				+ "<outline text='Music'><outline text='More' type='link' url='http://directory.example/music.opml'/><outline text='Gone' type='link' url='http://directory.example/gone.opml'/></outline></body></opml>");
 			Serve("directory.example/music.opml", "<opml><body><outline text='Jazz'><outline text='Late Jazz' type='link' url='http://feeds.example/jazz.xml'/></outline></body></opml>");
 			Serve("www.allpodcasts.com/Directory/AllOpml.aspx", "<opml><body><outline title='News'><outline title='Morning' type='link' xmlUrl='http://feeds.example/news.xml'/></outline></body></opml>");
 			Serve("rpc.bloglines.com/users", "ann:pw\n");
 			Serve("rpc.bloglines.com/ann.opml", "<opml><body><outline title='Subscriptions'><outline text='Podcasts'><outline title='Music'><outline title='Jazz' type='rss' xmlUrl='j'/>"
 				+ "</outline></outline><outline title='T' type='rss' xmlUrl='t'/></outline></body></opml>");
 			Serve("feeds.example/tech.xml", "<rss><channel><title>Tech</title><link>http://feeds.example/</link>"
-				+ "<item><title>Two</title><link>http://feeds.example/2</link><description>second</description><pubDate>Tue, 08 Dec 2026 09:00:00 GMT</pubDate>"
+				+ "<item><title>Two</title><link>http://feeds.example/2</link><description>&lt;i&gt;second&lt;/i&gt;</description><pubDate>Tue, 08 Dec 2026 09:00:00 GMT</pubDate>"
 				+ "<enclosure url='http://feeds.example/media/setup.exe'/><enclosure url='http://feeds.example/media/two.mp3'/></item>"
 				+ "<item><title>One</title><link>http://feeds.example/1</link></item></channel></rss>");
 			Serve("feeds.example/media/two.mp3", "ID3 sound");
+			Serve("feeds.example/gone.xml", "<rss><channel><item><enclosure url='http://feeds.example/media/gone.mp3'/></item></channel></rss>");
 
 			string script = AppDomain.CurrentDomain.BaseDirectory;
 			while(!File.Exists(Path.Combine(script, "stubs/servers/proxy.py")))
@@ -68,8 +71,15 @@ namespace doppler
 		[Fact]
 		public void Browse_loads_the_directories_and_subscribes_the_checked_feeds()
 		{
+			Form message = null;
 			string output = Run(form =>
 			{
+				if(!(form is frmBrowseOpml))
+				{
+					message = form;
+					form.Close();
+					return;
+				}
 				frmBrowseOpml browse = (frmBrowseOpml)form;
 				TreeView tree = browse.treeOPML;
 				Assert.Equal(new[] { "Technology", "Music" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -80,11 +90,15 @@ namespace doppler
 				// Selecting a link to an opml file loads it under the link
 				tree.SelectedNode = tree.Nodes[1].Nodes[0];
 				Assert.Equal("Late Jazz", tree.Nodes[1].Nodes[0].Nodes[0].Nodes[0].Text);
+				// One that can't be read shows the error and loads nothing
+				tree.SelectedNode = tree.Nodes[1].Nodes[1];
+				Assert.Empty(tree.Nodes[1].Nodes[1].Nodes);
 				Find<ComboBox>(browse).SelectedIndex = 1;
 				Assert.Equal("News", tree.Nodes[0].Text);
 				Click(browse, "&Subscribe selected");
 			}, "browse");
 
+			Assert.NotNull(message);
 			Assert.Equal("Tech Talk\thttp://feeds.example/tech.xml" + Environment.NewLine, output);
 			Assert.Equal("http://feeds.example/tech.xml", new FeedHandler().feedList.Cast<FeedItem>().Single().Url);
 		}
@@ -151,6 +165,8 @@ namespace doppler
 				list.Items[0].Selected = true;
 				Assert.False(list.Items[0].Font.Bold);
 				Assert.Contains("<b>Two</b>", Find<AxWebBrowser>(form).Text);
+				// The post's own markup is shown as text
+				Assert.Contains("<td>&lt;i&gt;second&lt;/i&gt;</td>", Find<AxWebBrowser>(form).Text);
 				Click(form, "&Close");
 			}, "read", "http://feeds.example/tech.xml");
 
@@ -186,6 +202,33 @@ namespace doppler
 			Assert.Equal("ID3 sound", File.ReadAllText(Path.Combine(new Settings().DownloadLocation, "two.mp3")));
 			// Mono hands no data file to a player: Process.Start refuses it
 			Assert.True(opening == null || opening is Win32Exception);
+		}
+
+		[Fact]
+		public void Preview_opens_no_failed_download_and_keeps_one_of_no_stated_length()
+		{
+			// Process.Start of the missing file would throw
+			Run(null, "preview", "http://feeds.example/gone.xml", "1");
+			Assert.False(File.Exists(Path.Combine(new Settings().DownloadLocation, "gone.mp3")));
+
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+			free.Stop();
+			HttpListener server = new HttpListener();
+			server.Prefixes.Add(url);
+			server.Start();
+			server.BeginGetContext(result =>
+			{
+				HttpListenerResponse response = server.EndGetContext(result).Response;
+				response.SendChunked = true;
+				response.OutputStream.Write(Encoding.ASCII.GetBytes("ID3 sound"), 0, 9);
+				response.Close();
+			}, null);
+			string file = Path.Combine(new Settings().DownloadLocation, "chunked.mp3");
+			Assert.Equal(9, Preview.DownloadFile(url + "chunked.mp3", file, 1024));
+			server.Stop();
+			Assert.Equal("ID3 sound", File.ReadAllText(file));
 		}
 
 		[Fact]

@@ -43,12 +43,13 @@ namespace doppler
 		[Fact]
 		public void The_category_readers_list_the_folders_of_the_file_they_are_given()
 		{
+			// A folder needs no xmlUrl
 			string path = Write("folders.opml", "<opml><body><outline title='Subscriptions' xmlUrl='s'><outline title='Music' xmlUrl='m'>"
-				+ "<outline title='Jazz' type='rss' xmlUrl='j'/></outline></outline></body></opml>");
+				+ "<outline title='Jazz' type='rss' xmlUrl='j'/></outline><outline title='News'/></outline></body></opml>");
 			OpmlReader reader = new OpmlReader();
 
-			Assert.Equal(new[] { "Subscriptions", "Music" }, reader.RetrieveBlogLinesCategories(path).Outlines.Cast<OpmlOutline>().Select(o => o.Title));
-			Assert.Equal(new[] { "m" }, reader.Retrieve2(path, "").Outlines.Cast<OpmlOutline>().Select(o => o.xmlUrl));
+			Assert.Equal(new[] { "Subscriptions", "Music", "News" }, reader.RetrieveBlogLinesCategories(path).Outlines.Cast<OpmlOutline>().Select(o => o.Title));
+			Assert.Equal(new[] { "m", null }, reader.Retrieve2(path, "").Outlines.Cast<OpmlOutline>().Select(o => o.xmlUrl));
 		}
 	}
 }

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 using static doppler.Helpers;
 
@@ -92,6 +95,22 @@ namespace doppler
 
 			history.ClearAll();
 			Assert.Empty(new History().historyList);
+		}
+
+		[Fact]
+		public void A_history_file_that_fails_to_read_or_write_leaves_the_history_free_for_others()
+		{
+			string file = Path.Combine(new Settings().DownloadLocation, "history.xml");
+			File.WriteAllText(file, "<ArrayOfHistoryItem>");
+			Assert.ThrowsAny<InvalidOperationException>(() => new History());
+			File.Delete(file);
+			History history = new History();
+			Directory.CreateDirectory(file);
+			Assert.ThrowsAny<Exception>(() => history.AddItem(Item("g1", "one.mp3", "a")));
+			Directory.Delete(file);
+
+			// Another thread waits for the history while one holds it
+			Assert.True(Task.Run(() => new History().AddItem(Item("g1", "one.mp3", "a"))).Wait(5000));
 		}
 	}
 }
