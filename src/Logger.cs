@@ -20,9 +20,9 @@ namespace doppler
 
         public Logger() {
             // Path and level are read once here; later setting changes need a new Logger.
-            Settings Jill = new Settings();
-            strPath = Jill.DownloadLocation + "\\doppler.log";
-            intLevel = Jill.LogLevel;
+            Settings settings = new Settings();
+            strPath = settings.DownloadLocation + "\\doppler.log";
+            intLevel = settings.LogLevel;
             
         }
 

@@ -77,7 +77,7 @@ namespace doppler
 			this.buttonClose.Size = new System.Drawing.Size(104, 32);
 			this.buttonClose.TabIndex = 2;
 			this.buttonClose.Text = "&Close";
-			this.buttonClose.Click += new System.EventHandler(this.button1_Click);
+			this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
 			// 
 			// listItems
 			// 
@@ -150,7 +150,7 @@ namespace doppler
 		}
 		#endregion
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void buttonClose_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
@@ -162,20 +162,20 @@ namespace doppler
 			for(int i = 0; i < rssFeed.Items.Count; i++)
 			{
 				RssItem rssItem = (RssItem)rssFeed.Items[i];
-				GLItem dummy = new GLItem();
+				GLItem glItem = new GLItem();
 				if(!rssItem.Read)
-					dummy.Font = new Font("Microsoft Sans Serif", 8, System.Drawing.FontStyle.Bold);
-				dummy.Text = rssItem.Title;
+					glItem.Font = new Font("Microsoft Sans Serif", 8, System.Drawing.FontStyle.Bold);
+				glItem.Text = rssItem.Title;
 				if(rssItem.Pubdate != null && rssItem.Pubdate != "")
 				{
-					dummy.SubItems[1].Text = rssItem.Pubdate;
+					glItem.SubItems[1].Text = rssItem.Pubdate;
 				}
 				else
 				{
-					dummy.SubItems[1].Text = "";
+					glItem.SubItems[1].Text = "";
 				}
-				dummy.Tag = rssItem;
-				listItems.Items.Add(dummy);
+				glItem.Tag = rssItem;
+				listItems.Items.Add(glItem);
 			}
 			listItems.EndUpdate();
 		}
@@ -236,11 +236,11 @@ namespace doppler
 		{		
 			if(listItems.SelectedItems.Count > 0)
 			{
-				GLItem dummy = (GLItem)this.listItems.SelectedItems[0];
+				GLItem glItem = (GLItem)this.listItems.SelectedItems[0];
 				listItems.BeginUpdate();
-				dummy.Font = new Font("Microsoft Sans Serif", 8, System.Drawing.FontStyle.Regular);
+				glItem.Font = new Font("Microsoft Sans Serif", 8, System.Drawing.FontStyle.Regular);
 				listItems.EndUpdate();
-				RssItem rssItem = (RssItem)dummy.Tag;
+				RssItem rssItem = (RssItem)glItem.Tag;
 				rssItem.Read = true;
 				rssHandler.UpdateRssItem(rssFeed, rssItem);
 				writeItemHTML(this.rssFeed, rssItem);
