@@ -38,7 +38,7 @@ namespace doppler
 
 		private void setItem(int Index, HistoryItem Item)
 		{
-			List[Index] = (HistoryItem)Item;
+			List[Index] = Item;
 		}
 		
 		public HistoryList()

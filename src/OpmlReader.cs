@@ -76,8 +76,7 @@ namespace doppler
 			}
 			
 			XmlNode root = doc.DocumentElement;
-			XmlNodeList xmlCategoryFeedNodes = null;
-			xmlCategoryFeedNodes = root.SelectNodes(".//outline[not(@type='rss') and not(@title='Subscriptions')]");
+			XmlNodeList xmlCategoryFeedNodes = root.SelectNodes(".//outline[not(@type='rss') and not(@title='Subscriptions')]");
 			
 			foreach(XmlNode curr in xmlCategoryFeedNodes)
 			{
@@ -115,8 +114,7 @@ namespace doppler
 			}
 			
 			XmlNode root = doc.DocumentElement;
-			XmlNodeList xmlCategoryFeedNodes = null;
-			xmlCategoryFeedNodes = root.SelectNodes(".//outline[not(@type='rss')]");
+			XmlNodeList xmlCategoryFeedNodes = root.SelectNodes(".//outline[not(@type='rss')]");
 			
 			foreach(XmlNode curr in xmlCategoryFeedNodes)
 			{

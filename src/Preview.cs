@@ -131,7 +131,7 @@ namespace doppler
 						// no bytes are returned
 						if (response.ContentLength >= 0 && response.ContentLength < maxBytes)
 						{
-							dlg.progressBar1.Maximum = int.Parse(response.ContentLength.ToString());
+							dlg.progressBar1.Maximum = Convert.ToInt32(response.ContentLength);
 						}
 						else
 						{

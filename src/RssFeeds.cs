@@ -27,8 +27,7 @@ namespace doppler
 						return ret;				
 					}
 				}
-				RssFeed defret = new RssFeed();
-				return defret;
+				return new RssFeed();
 			}
 
 			set

@@ -161,7 +161,7 @@ namespace doppler
 			listItems.BeginUpdate();
 			for(int i = 0; i < rssFeed.Items.Count; i++)
 			{
-				RssItem rssItem = (RssItem)rssFeed.Items[i];
+				RssItem rssItem = rssFeed.Items[i];
 				GLItem glItem = new GLItem();
 				if(!rssItem.Read)
 					glItem.Font = new Font("Microsoft Sans Serif", 8, System.Drawing.FontStyle.Bold);
@@ -209,7 +209,7 @@ namespace doppler
 				{
 					for (int i = 0; i < ei.Count; i++)
 					{
-						EnclosureItem item = (EnclosureItem)ei[i];
+						EnclosureItem item = ei[i];
 						sb.Append(" &nbsp;<a href=\"" + System.Net.WebUtility.HtmlEncode(item.EnclosureURL) + "\" class=\"black\">link to enclosure</a><br/>");
 					}
 				}
