@@ -187,8 +187,8 @@ namespace doppler
 			try
 			{
 				Settings st = new Settings();            
-				string strAppName = st.DownloadLocation+"\\doppler.dat";
-				fs = new FileStream(strAppName, FileMode.Create); 
+				string strFilename = st.DownloadLocation+"\\doppler.dat";
+				fs = new FileStream(strFilename, FileMode.Create); 
 				BinaryFormatter bin = new BinaryFormatter();
 				bin.Serialize(fs, this);
 			}
@@ -209,11 +209,11 @@ namespace doppler
 			try
 			{
 				Settings st = new Settings();            
-				string strAppName = st.DownloadLocation+"\\doppler.dat";
+				string strFilename = st.DownloadLocation+"\\doppler.dat";
 				RssFeedsHandler rssFeedsHandler;
-				if (File.Exists(strAppName))
+				if (File.Exists(strFilename))
 				{
-					fs = new FileStream(strAppName, FileMode.Open);   
+					fs = new FileStream(strFilename, FileMode.Open);   
 					BinaryFormatter bin = new BinaryFormatter();
 					rssFeedsHandler = (RssFeedsHandler)bin.Deserialize( fs );
               
